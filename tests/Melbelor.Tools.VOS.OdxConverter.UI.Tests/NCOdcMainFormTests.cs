@@ -146,7 +146,6 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
             foreach (var refusal in cases)
             {
                 m_form.Controls["m_textBoxFolderLocation"].Text = refusal.folder;
-                Grid(m_form).ClearSelection();
                 foreach (DataGridViewRow row in Grid(m_form).Rows)
                 {
                     row.Selected = (string)row.Cells[0].Value == refusal.file;
