@@ -346,7 +346,7 @@ namespace Melbelor.Tools.VOS.OdxConverter
                 foreach (Tuple<string, XElement> selectedOdxFile in selectedOdxFiles)
                 {
                     XElement codingSchemeElement = selectedOdxFile.Item2.Element(codingSchemeNamespace + codingSchemeTag);
-                    XElement subjectsElement = codingSchemeElement.Element(codingSchemeNamespace + subjectsTag);
+                    XElement subjectsElement = codingSchemeElement?.Element(codingSchemeNamespace + subjectsTag);
 
                     // Each structural check returns before the save loop, so no file of the
                     // selection is written when any file fails one.
@@ -479,7 +479,7 @@ namespace Melbelor.Tools.VOS.OdxConverter
                     /*
                      * Changing VL_VARIABLE_LIST, VL_VARIABLE
                      */
-                    var variableElements = selectedOdxFile.Item2.Element(variablelistNamespace + variablesTag).Elements(variablelistNamespace + variableTag).ToList();
+                    var variableElements = selectedOdxFile.Item2.Element(variablelistNamespace + variablesTag)?.Elements(variablelistNamespace + variableTag).ToList();
                     if (variableElements != null)
                     {
                         foreach (XElement variableElement in variableElements)
@@ -502,11 +502,13 @@ namespace Melbelor.Tools.VOS.OdxConverter
                                 MessageBox.Show(Resources.StrOdxConverterInvalidFilesSelected,
                                 Resources.StrOdxConverterInvalidFilesSelectedTitle, MessageBoxButtons.OK,
                                 MessageBoxIcon.Error);
+                                return;
                             }
                         }
                     }
                 }
 
+                bool allWritten = true;
                 foreach (Tuple<string, XElement> odxFile in selectedOdxFiles)
                 {
                     string newOdxFilePath;
@@ -524,11 +526,15 @@ namespace Melbelor.Tools.VOS.OdxConverter
                         MessageBox.Show(Resources.StrOdxConverterODXFileWriteError,
                             Resources.StrOdxConverterODXFileWriteErrorTitle, MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
+                        allWritten = false;
                     }
                 }
-                MessageBox.Show(Resources.StrOdxConverterLabelSubjectSuccessful,
-                    Resources.StrOdxConverterLabelSubjectSuccessfulTitle, MessageBoxButtons.OK,
-                    MessageBoxIcon.Information);
+                if (allWritten)
+                {
+                    MessageBox.Show(Resources.StrOdxConverterLabelSubjectSuccessful,
+                        Resources.StrOdxConverterLabelSubjectSuccessfulTitle, MessageBoxButtons.OK,
+                        MessageBoxIcon.Information);
+                }
                 // Refresh so the new copies appear with their subject state.
                 FillODXFiles();
             }

@@ -16,6 +16,8 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
     {
         const string Behaviors = "<C:CDS_BEHAVIORS><C:CDS_BEHAVIOR><C:CDS_ELE_NAME>Walk</C:CDS_ELE_NAME><C:CDS_ELE_ID>11</C:CDS_ELE_ID></C:CDS_BEHAVIOR>" +
             "<C:CDS_BEHAVIOR><C:CDS_ELE_NAME>Rest</C:CDS_ELE_NAME><C:CDS_ELE_ID>12</C:CDS_ELE_ID></C:CDS_BEHAVIOR></C:CDS_BEHAVIORS>";
+        const string Variables = "<V:VL_VARIABLE_LIST><V:VL_VARIABLE><V:VL_VARIABLE_TYPE>System</V:VL_VARIABLE_TYPE><V:VL_LABEL>Time</V:VL_LABEL></V:VL_VARIABLE>" +
+            "<V:VL_VARIABLE><V:VL_VARIABLE_TYPE>User</V:VL_VARIABLE_TYPE><V:VL_LABEL>Speed</V:VL_LABEL></V:VL_VARIABLE></V:VL_VARIABLE_LIST>";
         const string OldSubject = "<C:CDS_SUBJECT><C:CDS_ELE_NAME>Old</C:CDS_ELE_NAME></C:CDS_SUBJECT>";
         static readonly XNamespace Cds = "nxmlvoscodingscheme", Vl = "nxmlvosvariablelist", Obs = "nxmlvosobservations";
 
@@ -100,7 +102,7 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
         public void LabelWritesLabelledCopiesOfTheSelectedFiles()
         {
             WriteOdx("trial.odx");
-            WriteOdx("second.odx");
+            WriteOdx("second.odx", variables: "");
             string source = File.ReadAllText(Path.Combine(m_folder, "trial.odx"));
             Fill();
             Grid(m_form).SelectAll();
@@ -133,6 +135,7 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
             WriteOdx("plain.odx");
             WriteOdx("labelled.odx", OldSubject);
             WriteOdx("nobehaviors.odx", behaviors: "");
+            File.WriteAllText(Path.Combine(m_folder, "noscheme.odx"), "<IC:INTERCHANGE xmlns:IC='nxmlinterchange'/>");
             Fill();
             var cases = new[]
             {
@@ -141,6 +144,7 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
                 (folder: m_folder, file: "labelled.odx", name: "Rat1", title: Resources.StrOdxConverterSubjectDefinedAlreadyTitle),
                 (folder: m_folder, file: "plain.odx", name: "Walk", title: Resources.StrOdxConverterSubjectDefinedAlreadyTitle),
                 (folder: m_folder, file: "nobehaviors.odx", name: "Rat1", title: Resources.StrOdxConverterInvalidFilesSelectedTitle),
+                (folder: m_folder, file: "noscheme.odx", name: "Rat1", title: Resources.StrOdxConverterInvalidFilesSelectedTitle),
             };
 
             foreach (var refusal in cases)
@@ -153,7 +157,7 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
                 m_form.Controls["m_textBoxSubjectName"].Text = refusal.name;
 
                 Assert.Equal(new[] { refusal.title }, CatchMessages(((Button)m_form.Controls["m_btnLabel"]).PerformClick));
-                Assert.Equal(3, Directory.GetFiles(m_folder).Length);
+                Assert.Equal(4, Directory.GetFiles(m_folder).Length);
             }
         }
 
@@ -232,13 +236,11 @@ namespace Melbelor.Tools.VOS.OdxConverter.UI.Tests
             return titles;
         }
 
-        void WriteOdx(string name, string subjects = "", string behaviors = Behaviors)
+        void WriteOdx(string name, string subjects = "", string behaviors = Behaviors, string variables = Variables)
         {
             File.WriteAllText(Path.Combine(m_folder, name),
                 "<IC:INTERCHANGE xmlns:IC='nxmlinterchange' xmlns:C='nxmlvoscodingscheme' xmlns:V='nxmlvosvariablelist' xmlns:O='nxmlvosobservations'>" +
-                "<C:CDS_VOSCODINGSCHEME><C:CDS_SUBJECTS>" + subjects + "</C:CDS_SUBJECTS>" + behaviors + "<C:CDS_CHANNELS><C:CDS_CHANNEL/></C:CDS_CHANNELS></C:CDS_VOSCODINGSCHEME>" +
-                "<V:VL_VARIABLE_LIST><V:VL_VARIABLE><V:VL_VARIABLE_TYPE>System</V:VL_VARIABLE_TYPE><V:VL_LABEL>Time</V:VL_LABEL></V:VL_VARIABLE>" +
-                "<V:VL_VARIABLE><V:VL_VARIABLE_TYPE>User</V:VL_VARIABLE_TYPE><V:VL_LABEL>Speed</V:VL_LABEL></V:VL_VARIABLE></V:VL_VARIABLE_LIST>" +
+                "<C:CDS_VOSCODINGSCHEME><C:CDS_SUBJECTS>" + subjects + "</C:CDS_SUBJECTS>" + behaviors + "<C:CDS_CHANNELS><C:CDS_CHANNEL/></C:CDS_CHANNELS></C:CDS_VOSCODINGSCHEME>" + variables +
                 "<O:OBS_EVENT_LOG NAME='Session'><O:OBS_EVENT_SUBJECT NAME='Old'/><O:OBS_EVENT_SUBJECT/></O:OBS_EVENT_LOG></IC:INTERCHANGE>");
         }
 
