@@ -147,7 +147,7 @@ namespace Melbelor.Tools.VOS.OdxConverter
                         string fileHasSubjectsText =
                             xmlElement.Descendants(codingSchemeNamespace + subjectsTag)
                                 .Select(el => el.HasElements)
-                                .Any(el => el) ? "Yes" : "No";
+                                .Any(hasElements => hasElements) ? "Yes" : "No";
                         m_odxFilesViewBindingList.Add(
                             new NCOdcDataGridViewRow {FileName = fileName, Subject = fileHasSubjectsText});
                     }
@@ -268,10 +268,10 @@ namespace Melbelor.Tools.VOS.OdxConverter
                         // "FileName" must match the bound row property that supplies the column
                         // name.
                         string filename = row.Cells["FileName"].Value.ToString();
-                        string fileDestination = Path.Combine(m_textBoxFolderLocation.Text, filename);
+                        string filePath = Path.Combine(m_textBoxFolderLocation.Text, filename);
                         // Files are reloaded from disk rather than taken from the listing, so
                         // edits start from the current file contents.
-                        XElement xmlElement = XElement.Load(fileDestination);
+                        XElement xmlElement = XElement.Load(filePath);
                         selectedOdxFiles.Add(new Tuple<string, XElement>(filename, xmlElement));
                     }
                     catch (Exception)
@@ -289,7 +289,7 @@ namespace Melbelor.Tools.VOS.OdxConverter
                 bool subjectDefined =
                     selectedOdxFiles.SelectMany(re => re.Item2.Descendants(codingSchemeNamespace + subjectsTag))
                         .Select(el => el.HasElements)
-                        .Any(el => el);
+                        .Any(hasElements => hasElements);
 
                 if (subjectDefined)
                 {
@@ -427,12 +427,12 @@ namespace Melbelor.Tools.VOS.OdxConverter
 
                     // One channel per behaviour pairs the new subject ID with that behaviour ID. A
                     // scheme with no behaviours gets no channels.
-                    behaviorIds.ForEach(el =>
+                    behaviorIds.ForEach(behaviorId =>
                     {
                         var newChannelElement =
                             new XElement(codingSchemeNamespace + channelTag,
                                 new XAttribute(channelSubjectIdAttTag, newSubjectId),
-                                new XAttribute(channelBehaviorIdAttTag, el));
+                                new XAttribute(channelBehaviorIdAttTag, behaviorId));
                         channelsElement.Add(newChannelElement);
                     });
 
@@ -455,12 +455,12 @@ namespace Melbelor.Tools.VOS.OdxConverter
                     }
 
                     // The list is materialised before attribute values are changed.
-                    var observaionLogEventElements = selectedOdxFile.Item2.Descendants(observationsNamespace + obsEventLogTag).ToList();
-                    if (observaionLogEventElements != null)
+                    var obsEventLogElements = selectedOdxFile.Item2.Descendants(observationsNamespace + obsEventLogTag).ToList();
+                    if (obsEventLogElements != null)
                     {
-                        foreach (XElement obsEventELogElement in observaionLogEventElements)
+                        foreach (XElement obsEventLogElement in obsEventLogElements)
                         {
-                            var obsEventLogNameAtt = obsEventELogElement.Attributes(obsEventLogNameAttTag).FirstOrDefault();
+                            var obsEventLogNameAtt = obsEventLogElement.Attributes(obsEventLogNameAttTag).FirstOrDefault();
                             if (obsEventLogNameAtt != null)
                             {
                                 // Subject "Rat1" and log "Session" give "Rat1_Session".
@@ -544,11 +544,11 @@ namespace Melbelor.Tools.VOS.OdxConverter
         {
             string sysRoot = System.Environment.GetEnvironmentVariable("WINDIR");
             // Explorer is started from WINDIR with the folder text as its argument.
-            var p = new System.Diagnostics.Process
+            var process = new System.Diagnostics.Process
             {
                 StartInfo = { FileName = sysRoot + @"\explorer.exe", Arguments = m_textBoxFolderLocation.Text }
             };
-            p.Start();
+            process.Start();
         }
 
         private void BtnExit_Click(object sender, EventArgs e)
