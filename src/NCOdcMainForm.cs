@@ -72,16 +72,13 @@ namespace Melbelor.Tools.VOS.OdxConverter
         readonly string obsEventSubjectNameAttTag = "NAME";
         readonly string obsEventLogNameAttTag = "NAME";
 
-        /// <summary>
-        /// These are used as child element names under VL_VARIABLE, not as attributes.
-        /// </summary>
-        readonly string variableTypeAttTag = "VL_VARIABLE_TYPE";
-        readonly string variableLabelAttTag = "VL_LABEL";
+        readonly string variableTypeTag = "VL_VARIABLE_TYPE";
+        readonly string variableLabelTag = "VL_LABEL";
 
         /// <summary>
         /// Variables of this exact type keep their labels unchanged.
         /// </summary>
-        readonly string variableTypeTagSystem = "System";
+        readonly string systemVariableTypeValue = "System";
 
         /// <summary>
         /// Name of the parent subject under which each labelled subject is placed.
@@ -484,12 +481,12 @@ namespace Melbelor.Tools.VOS.OdxConverter
                     {
                         foreach (XElement variableElement in variableElements)
                         {
-                            var variableTypeElement = variableElement.Element(variablelistNamespace + variableTypeAttTag);
-                            var variableLabelElement = variableElement.Element(variablelistNamespace + variableLabelAttTag);
+                            var variableTypeElement = variableElement.Element(variablelistNamespace + variableTypeTag);
+                            var variableLabelElement = variableElement.Element(variablelistNamespace + variableLabelTag);
 
                             if (variableTypeElement != null && variableLabelElement != null)
                             {
-                                if (variableTypeElement.Value != variableTypeTagSystem)
+                                if (variableTypeElement.Value != systemVariableTypeValue)
                                 {
                                     // Only labels whose type is not exactly "System" get the
                                     // prefix, e.g. "Rat1" and "Speed" give "Rat1_Speed". The
