@@ -539,7 +539,7 @@ namespace Melbelor.Tools.VOS.OdxConverter
 
         private void BtnGoTo_Click(object sender, EventArgs e)
         {
-            string sysRoot = System.Environment.GetEnvironmentVariable("WINDIR");
+            string sysRoot = Environment.GetEnvironmentVariable("WINDIR");
             // Explorer is started from WINDIR with the folder text as its argument.
             var process = new System.Diagnostics.Process
             {
